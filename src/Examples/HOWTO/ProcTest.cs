@@ -1,0 +1,10 @@
+namespace HOWTO
+{
+	public class ProcTest
+	{
+		public static string EchoString( string input )
+		{
+			return "Echo: " + input;
+		}
+	}
+}
