@@ -90,9 +90,8 @@ namespace VistaDB.DDA
 			string[] proc = records.First( f => f[ 0 ] == "proc" && f[ 1 ] == name );
 			string[] assembly = records.First( f => f[ 0 ] == "assembly" && f[ 1 ] == proc[ 3 ] );
 			int dot = proc[ 2 ].LastIndexOf( '.' );
-			object result = Assembly.Load( Convert.FromBase64String( assembly[ 2 ] ) ).GetType( proc[ 2 ].Substring( 0, dot ), true )
-				.GetMethod( proc[ 2 ].Substring( dot + 1 ) ).Invoke( null, args.Select( a => a.Value ).ToArray() );
-			return new VistaDBString( (string)result );
+			return new VistaDBString( (string)Assembly.Load( Convert.FromBase64String( assembly[ 2 ] ) ).GetType( proc[ 2 ].Substring( 0, dot ), true )
+				.GetMethod( proc[ 2 ].Substring( dot + 1 ) ).Invoke( null, args.Select( a => a.Value ).ToArray() ) );
 		}
 
 		public IVistaDBTableSchema NewTable( string name )
